@@ -1,12 +1,17 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using VALRELIO.Org.ObjectUpdateInterface;
 using VALRELIO.Services.Identification.IdException;
 using VALRELIO.Services.Identification.Server.Manager;
 using VALRELIO.Services.Identification.UpdateDataSource;
 using VALRELIO.Services.Identification.User;
 
-// 组织机构系统的用法：通过 Updater 推送用户变更
+// 组织机构系统的用法：通过 Updater 推送用户变更；可选的第一个参数为更新地址，如同 app.config 中的配置
+if (args.Length > 0)
+{
+    ConfigurationManager.AppSettings.Set("VALRELIO.Services.Identification.Server.UpdateDataSourceUrl", args[0]);
+}
 Updater updater = new Updater();
 
 OrgUser zhang = new OrgUser { UserCode = "zhangsan", UserName = "张三", UserID = "1" };

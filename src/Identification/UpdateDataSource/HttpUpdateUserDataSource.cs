@@ -239,6 +239,7 @@ namespace VALRELIO.Services.Identification.UpdateDataSource
             {
                 stream.Write(bitArguments, 0, bitArguments.Length);
             }
+            httpWebRequest.GetResponse().Close();
         }
 
         /// <summary>
