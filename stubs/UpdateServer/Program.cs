@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
+using System.Web;
 using System.Xml;
 using System.Xml.Serialization;
 using VALRELIO.Org.ObjectUpdateInterface;
@@ -21,7 +22,7 @@ while (true)
 {
     HttpListenerContext context = listener.GetContext();
     string body = new StreamReader(context.Request.InputStream).ReadToEnd();
-    string xml = body.Substring("data=".Length);
+    string xml = HttpUtility.ParseQueryString(body)["data"];
     XmlDocument doc = new XmlDocument();
     doc.LoadXml(xml);
     RequestCommand command = (RequestCommand)int.Parse(doc.DocumentElement.GetAttribute("command"));

@@ -5,6 +5,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading.Tasks;
+using System.Web;
 using System.Xml.Serialization;
 using VALRELIO.Org.ObjectUpdateInterface;
 using VALRELIO.Services.Identification.Server.Identify;
@@ -54,19 +55,26 @@ namespace Security.Tests
         }
 
         /// <summary>
+        /// 按表单解析请求体，取出 data 字段
+        /// </summary>
+        static string ReadData(string body)
+        {
+            return HttpUtility.ParseQueryString(body)["data"];
+        }
+
+        /// <summary>
         /// 还原请求体中的 Request
         /// </summary>
         static Request ReadRequest(string body)
         {
-            Assert.StartsWith("data=", body);
-            return (Request)new XmlSerializer(typeof(Request)).Deserialize(new StringReader(body.Substring("data=".Length)));
+            return (Request)new XmlSerializer(typeof(Request)).Deserialize(new StringReader(ReadData(body)));
         }
 
         [Fact]
         public void AddUserPostsAddRequest()
         {
             OrgUser user = UpdaterTests.NewUser("http1", "张三");
-            user.UserDetails.Add("Email", "http1@example.com");
+            user.UserDetails.Add("Email", "http1+R&D@example.com");
 
             Request request = ReadRequest(Receive(updater => updater.AddUser(user)));
 
@@ -74,7 +82,7 @@ namespace Security.Tests
             Assert.Equal("http1", request.ListUserData[0].UserCode);
             Assert.Equal("id-http1", request.ListUserData[0].UserID);
             Assert.Equal("张三", request.ListUserData[0].UserName);
-            Assert.Equal("http1@example.com", request.ListUserData[0].UserDetails["Email"]);
+            Assert.Equal("http1+R&D@example.com", request.ListUserData[0].UserDetails["Email"]);
         }
 
         [Fact]
@@ -104,7 +112,7 @@ namespace Security.Tests
         {
             string body = Receive(updater => updater.RemoveUsers(new List<string> { "a", "b" }));
 
-            Assert.Matches("^data=<\\?xml .*<request command=\"1\">a,b</request>$", body);
+            Assert.Matches("^<\\?xml .*<request command=\"1\">a,b</request>$", ReadData(body));
         }
     }
 }

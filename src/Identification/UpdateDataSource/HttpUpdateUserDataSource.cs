@@ -220,7 +220,7 @@ namespace VALRELIO.Services.Identification.UpdateDataSource
         /// <param name="strData"></param>
         private static void HttpClientRequest(string strData)
         {
-            string strHttpArguments = string.Format("data={0}", strData);
+            string strHttpArguments = string.Format("data={0}", WebUtility.UrlEncode(strData));
 
             string strUrl = ConfigurationManager.AppSettings["VALRELIO.Services.Identification.Server.UpdateDataSourceUrl"];
 
