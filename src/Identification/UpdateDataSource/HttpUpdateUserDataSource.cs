@@ -208,9 +208,9 @@ namespace VALRELIO.Services.Identification.UpdateDataSource
             request.ListUserData = listUserData;
             request.TempCommand = commandType;
 
-            XmlSerializer track_xmlun = new XmlSerializer(typeof(Request));
+            XmlSerializer xmlSerializer = new XmlSerializer(typeof(Request));
             StringBuilder strBuff = new StringBuilder();
-            track_xmlun.Serialize(XmlWriter.Create(strBuff), request);
+            xmlSerializer.Serialize(XmlWriter.Create(strBuff), request);
             return strBuff;
         }
 
